@@ -16,6 +16,7 @@ namespace KNmChepnBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmChepnWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKNmChepnWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmChepnWCF/AS_GetParams", ReplyAction="http://kactus/IKNmChepnWCF/AS_GetParamsResponse")]
