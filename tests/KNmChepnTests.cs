@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Midas;
 using Xunit;
 
@@ -45,6 +47,10 @@ namespace KNmChepnBD.Tests
 
             Assert.Equal(1, l_kactus.ProgramLogin(new object[] { "", "clave" }, out l_dataOut, out l_txtError));
             Assert.Equal("Falta el usuario", l_txtError);
+
+            l_kactus.Set_Appserver("127.0.0.1", ServidorKactus.PuertoLibre());
+            Assert.Equal(1, l_kactus.ProgramLogin(new object[] { "ana", "clave" }, out l_dataOut, out l_txtError));
+            Assert.NotEqual("", l_txtError);
         }
 
         [Fact]
@@ -189,6 +195,35 @@ namespace KNmChepnBD.Tests
             g_servidor.Reiniciar();
             COMException l_error = Assert.Throws<COMException>(() => l_cliente.Generic(new object[] { 1 }, out l_dataOut));
             Assert.Contains("El tiempo de inactividad ha sido superado", l_error.Message);
+        }
+
+        [Fact]
+        public void SinRespuestaATiempo_NoReenviaApplyUpdatesNiEjecutarSQL()
+        {
+            KNmChepn l_midas = Conectar();
+            KNmChepn l_kactus = Conectar();
+            foreach (KNmChepn l_cliente in new[] { l_midas, l_kactus })
+            {
+                FieldInfo l_com = typeof(KNmChepn).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+                ((IContextChannel)l_com.GetValue(l_cliente)).OperationTimeout = TimeSpan.FromSeconds(1);
+            }
+            object l_ownerData = null;
+            object l_dataOut;
+            string l_txtError;
+            int l_nErrores;
+
+            g_servidor.Pausar();
+            try
+            {
+                COMException l_error = Assert.Throws<COMException>(() => l_midas.AS_ApplyUpdates("Pausa", new object[] { new object[] { 1 } }, -1, out l_nErrores, ref l_ownerData));
+                Assert.Contains("El tiempo de inactividad ha sido superado", l_error.Message);
+                l_error = Assert.Throws<COMException>(() => l_kactus.EjecutarSQL(new object[] { "update" }, out l_dataOut, out l_txtError));
+                Assert.Contains("El tiempo de inactividad ha sido superado", l_error.Message);
+            }
+            finally
+            {
+                g_servidor.Reiniciar();
+            }
         }
 
         [Fact]

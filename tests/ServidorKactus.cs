@@ -16,11 +16,23 @@ namespace KNmChepnBD.Tests
 
         public ServidorKactus()
         {
+            Puerto = PuertoLibre();
+            Iniciar();
+        }
+
+        public static string PuertoLibre()
+        {
             TcpListener l_libre = new TcpListener(IPAddress.Loopback, 0);
             l_libre.Start();
-            Puerto = ((IPEndPoint)l_libre.LocalEndpoint).Port.ToString();
+            string l_puerto = ((IPEndPoint)l_libre.LocalEndpoint).Port.ToString();
             l_libre.Stop();
-            Iniciar();
+            return l_puerto;
+        }
+
+        // Detiene el proceso sin cerrar sus conexiones: recibe las llamadas pero no las responde.
+        public void Pausar()
+        {
+            Process.Start("kill", new[] { "-STOP", g_proceso.Id.ToString() }).WaitForExit();
         }
 
         public void Reiniciar()

@@ -93,18 +93,7 @@ namespace KNmChepnBD
             }
             catch (TimeoutException ex)
             {              
-                    InicializaServer();
-                    object oRes = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                    if (oRes == null)
-                    {
-                        return DBNull.Value;
-                    }
-                    else
-                    {
-                        return oRes;
-                    }
-            
-               
+                    throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -324,13 +313,13 @@ namespace KNmChepnBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {               
                     p_data_out = 0;
                     p_txtError = ex.Message;
-                    return 0;              
+                    return 1;              
             }
             catch (Exception ex)
             {
@@ -530,13 +519,7 @@ namespace KNmChepnBD
             }
             catch (TimeoutException ex)
             {               
-                   InicializaServer();
-                   object[] l_pDataIN = (object[])pDataIN;
-                    object[] l_pDataOUT;
-                    int iVal = com.EjecutarSQL(l_pDataIN, out l_pDataOUT, out  pStError);
-                    pDataOUT = l_pDataOUT;
-                    return iVal;
-               
+                    throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
