@@ -202,9 +202,9 @@ namespace KNmChepnBD.Tests
         {
             KNmChepn l_midas = Conectar();
             KNmChepn l_kactus = Conectar();
+            FieldInfo l_com = typeof(KNmChepn).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
             foreach (KNmChepn l_cliente in new[] { l_midas, l_kactus })
             {
-                FieldInfo l_com = typeof(KNmChepn).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
                 ((IContextChannel)l_com.GetValue(l_cliente)).OperationTimeout = TimeSpan.FromSeconds(1);
             }
             object l_ownerData = null;
