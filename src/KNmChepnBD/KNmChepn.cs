@@ -8,7 +8,7 @@ namespace KNmChepnBD
     [Guid("F145BD3C-5C4F-496A-B51B-6EA631539693")]
     public interface IKNmChepn
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -31,8 +31,8 @@ namespace KNmChepnBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
         string Message= "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         public KNmChepn() { }
 
@@ -40,7 +40,7 @@ namespace KNmChepnBD
 
         private void InicializaServer()
         {           
-            this.Set_Appserver(g_valueA, g_valueB);            
+            this.Set_Appserver(g_servidor, g_puerto);            
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -49,11 +49,11 @@ namespace KNmChepnBD
         }
         #endregion
 
-        public void Set_Appserver(string valueA, string valueB) 
+        public void Set_Appserver(string pStServidor, string pStPuerto) 
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmChepnWCF>(valueA, valueB).Channel;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmChepnWCF>(pStServidor, pStPuerto).Channel;
         }
 
 
