@@ -43,7 +43,7 @@ namespace KNmChepnBD
             this.Set_Appserver(g_servidor, g_puerto);            
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
-                throw new System.Runtime.InteropServices.COMException(g_Txterror);
+                throw new COMException(g_Txterror);
             }
 
         }
@@ -111,7 +111,7 @@ namespace KNmChepnBD
                 Params = "";
             }
             object[] l_Params;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 l_Params = (object[])Params;
             }
@@ -153,7 +153,7 @@ namespace KNmChepnBD
         public object AS_DataRequest(string ProviderName, object Data)
         {
             object[] l_data;
-            if (!(Data is System.DBNull))
+            if (!(Data is DBNull))
             {
                 l_data = (object[])Data;
             }
@@ -444,8 +444,7 @@ namespace KNmChepnBD
             try
             {
                 object[] l_pDataIN = (object[])pDataIN;
-                int iVal = com.GenerarRMT(l_pDataIN);
-                return iVal;
+                return com.GenerarRMT(l_pDataIN);
             }
             catch (FaultException ex)
             {
@@ -583,7 +582,7 @@ namespace KNmChepnBD
         }
         #endregion
 
-        private void OnChannelFaulted(object sender, System.EventArgs e)
+        private void OnChannelFaulted(object sender, EventArgs e)
         {
         }
 
