@@ -76,7 +76,7 @@ namespace KNmChepnBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {                   
                     InicializaServer();
                     object oRes = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -130,7 +130,7 @@ namespace KNmChepnBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {                 
                     InicializaServer();
                     object oRes = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_Params, ref OwnerData);
@@ -138,7 +138,7 @@ namespace KNmChepnBD
                     return oRes;
                
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {              
                     InicializaServer();
                     object oRes= com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_Params, ref OwnerData);
@@ -171,7 +171,7 @@ namespace KNmChepnBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 
                     InicializaServer();
@@ -197,7 +197,7 @@ namespace KNmChepnBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 
                     InicializaServer();
@@ -223,7 +223,7 @@ namespace KNmChepnBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 
                     InicializaServer();
@@ -249,7 +249,7 @@ namespace KNmChepnBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 
                     InicializaServer();
@@ -506,7 +506,7 @@ namespace KNmChepnBD
             { 
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                    InicializaServer();
                    object[] l_pDataIN = (object[])pDataIN;
